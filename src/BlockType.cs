@@ -1,0 +1,25 @@
+public enum BlockType : byte
+{
+    Air,
+    Stone,
+    Dirt,
+    Grass,
+    JungleGrass,
+    MossCover,
+    Sand,
+    Sandstone,
+    Gravel,
+    Water,
+    Wood,
+    Leaf,
+    Liana,
+    Cactus,
+    IronOre,
+    StoneAxe,
+    IronAxe,
+    StonePick,
+    IronPick,
+    StoneShovel,
+    IronShovel,
+    Blaster
+}

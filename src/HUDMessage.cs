@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class HUDMessage : MonoBehaviour {
+	// The text that the HUD shows.
+	public string Message;
+	
+	public void ShowMessage(string text) {
+		Message = text;
+	}
+}

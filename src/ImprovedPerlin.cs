@@ -1,0 +1,4 @@
+// BlockCache declares a field of this and calls nothing on it.
+public class ImprovedPerlin
+{
+}

@@ -1,0 +1,11 @@
+public enum Weapon {
+	None,
+	StoneShovel,
+	IronShovel,
+	StoneAxe,
+	IronAxe,
+	StonePick,
+	IronPick,
+	Blaster,
+	Place
+}
