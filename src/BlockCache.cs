@@ -681,6 +681,13 @@ public class BlockCache
             }
         }
 
+        // A chunk still backed by the shared EmptyChunk or SolidChunk is flushed, so GetChunkData
+        // builds it its own array with its changes.
+        if (data.ContainsKey(chunkCoord) && (data[chunkCoord] == EmptyChunk || data[chunkCoord] == SolidChunk))
+        {
+            Flush(chunkCoord);
+        }
+
         // get the chunk data and set the blocktype correctly
         byte[] chunk_data = GetChunkData(new Vector3(x, y, z));
         chunk_data[zbit * Chunk.Size * Chunk.Size + ybit * Chunk.Size + xbit] = blockType;

@@ -93,7 +93,7 @@ public class WeaponsManager : MonoBehaviour {
 			case BlockType.Grass:
 			case BlockType.Dirt:
 			case BlockType.JungleGrass:
-				return 2;
+				return weapon == Weapon.IronShovel ? 4 : 2;
 			default:
 				return damage;
 			}

@@ -57,6 +57,23 @@ public class BlockCacheTests
     }
 
     [Fact]
+    public void EditInASharedChunkStaysInThatChunk()
+    {
+        BlockCache cache = new BlockCache(1);
+        cache.GetChunkData(new Vector3(0, 48, 0));
+        cache.GetChunkData(new Vector3(0, -48, 0));
+
+        cache.SetBlock(new Vector3(1, 50, 1), (byte)BlockType.Stone);
+        cache.SetBlock(new Vector3(1, -40, 1), (byte)BlockType.Air);
+
+        Assert.Equal((byte)BlockType.Stone, cache.GetBlock(new Vector3(1, 50, 1)));
+        Assert.Equal((byte)BlockType.Air, cache.GetBlock(new Vector3(17, 50, 1)));
+        Assert.Equal((byte)BlockType.Air, cache.GetBlock(new Vector3(1, -40, 1)));
+        Assert.Equal((byte)BlockType.Stone, cache.GetBlock(new Vector3(17, -40, 1)));
+        Assert.Same(cache.EmptyChunk, cache.GetChunkData(new Vector3(16, 48, 0)));
+    }
+
+    [Fact]
     public void NegativePositionsFloorToTheirChunk()
     {
         BlockCache cache = new BlockCache(7);

@@ -64,6 +64,11 @@ public class WeaponsManagerTests {
 	}
 	
 	[Fact]
+	public void IronShovelDealsFourToGround() {
+		Assert.Equal(4, WeaponsManager.GetWeaponDamageAgainstBlock(Weapon.IronShovel, BlockType.Dirt));
+	}
+	
+	[Fact]
 	public void BlasterShootsALaserThatFliesToTheTargetAndIsGone() {
 		weapons.SelectWeapon(Weapon.Blaster);
 		
