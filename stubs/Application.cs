@@ -10,7 +10,7 @@ namespace UnityEngine {
 
 		// ~/.local/share/BlockGame, made when first asked for.
 		public static string persistentDataPath {
-			get { return Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "BlockGame")).FullName; }
+			get { return Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "BlockGame")).FullName; }
 		}
 	}
 }

@@ -49,7 +49,7 @@ namespace UnityEngine {
 
 		// Calls the method, private ones too, on every component that has it.
 		public void SendMessage(string methodName) {
-			foreach (Component component in components.ToArray()) {
+			foreach (Component component in components) {
 				MethodInfo method = component.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 				if (method != null) {
 					method.Invoke(component, null);
