@@ -98,10 +98,11 @@ public class Example {
 			return WeaponsManager.GetWeaponForBlock(Enum.Parse<BlockType>(p[1])).ToString();
 		case "fire":
 			weapons.DoWeaponAnimation(At(p));
-			if (GameObject.Find("Laser(Clone)") == null) {
+			GameObject laser = GameObject.Find("Laser(Clone)");
+			if (laser == null) {
 				return "no laser was shot";
 			}
-			string start = GameObject.Find("Laser(Clone)").transform.position.ToString();
+			string start = laser.transform.position.ToString();
 			return "sound played: " + weapons.WeaponsObject.FindChild("Blaster").GetComponent<AudioSource>().isPlaying
 				+ "; laser from " + start + " to " + RunLaser().transform.position;
 		}
