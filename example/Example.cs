@@ -122,6 +122,6 @@ public class Example {
 				shown += " " + model.name;
 			}
 		}
-		return "HUD: " + hud + "; shown:" + shown;
+		return "selected: " + weapons.SelectedWeapon + "; HUD: " + hud + "; shown:" + shown;
 	}
 }

@@ -65,6 +65,10 @@ public class WeaponsManager : MonoBehaviour {
 	}
 	
 	public void SelectBlock(BlockType type) {
+		// Another block keeps Place equipped; only the same block again unequips it.
+		if (SelectedWeapon == Weapon.Place && type != CurrentBlockType) {
+			SelectedWeapon = Weapon.None;
+		}
 		CurrentBlockType = type;
 		SelectWeapon(Weapon.Place);
 	}

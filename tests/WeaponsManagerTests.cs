@@ -44,6 +44,10 @@ public class WeaponsManagerTests {
 		Assert.Equal(Weapon.Place, weapons.SelectedWeapon);
 		Assert.Equal("Equipped: Place", HUD());
 		Assert.False(Shown("Blaster"));
+		
+		weapons.SelectBlock(BlockType.Stone);
+		
+		Assert.Equal(Weapon.Place, weapons.SelectedWeapon);
 	}
 	
 	[Fact]
