@@ -297,7 +297,7 @@ public class BlockCache
         {
             biome = Biome.Jungle;
         }
-        bool _treeMade = false;
+        bool treeMade = false;
         for (int x = 0; x < Chunk.Size; x++)
         {
             for (int z = 0; z < Chunk.Size; z++)
@@ -325,29 +325,27 @@ public class BlockCache
                         {
                             if (biome == Biome.Desert)
                             {
-                                var blockNoiseV = blockNoiseMap[x, y, z];
-                                if (blockNoiseV > 0.45f)
+                                if (blockNoise > 0.45f)
                                 {
-                                    if (!_treeMade)
+                                    if (!treeMade)
                                     {
                                         // The first tree in a build replaces any list left from an
                                         // earlier build of this chunk, so a rebuild after Flush
                                         // does not duplicate trees.
                                         trees[new Vector3(chunkX, chunkY, chunkZ)] = new List<TreeLoc>();
-                                        _treeMade = true;
+                                        treeMade = true;
                                     }
                                     AddTree(TreeType.Cactus, new Vector3(chunkX, chunkY, chunkZ), new Vector3(xVal, yVal, zVal));
                                 }
                             }
                             else if (biome == Biome.Jungle)
                             {
-                                var blockNoiseV = blockNoiseMap[x, y, z];
-                                if (blockNoiseV > 0.45f)
+                                if (blockNoise > 0.45f)
                                 {
-                                    if (!_treeMade)
+                                    if (!treeMade)
                                     {
                                         trees[new Vector3(chunkX, chunkY, chunkZ)] = new List<TreeLoc>();
-                                        _treeMade = true;
+                                        treeMade = true;
                                     }
                                     AddTree(TreeType.Jungle, new Vector3(chunkX, chunkY, chunkZ), new Vector3(xVal, yVal, zVal));
                                 }
@@ -413,7 +411,7 @@ public class BlockCache
     private int GetBlockByDepth(float depth, Biome biome, float noise)
     {
         //start with hills
-        if ((int)biome == 0) //weird fix
+        if (biome == Biome.Hills)
         {
             if (depth > 1f)
             {
@@ -589,15 +587,14 @@ public class BlockCache
     private void SetTreeBlock(Vector3 chunk, Vector3 loc, int yVal, byte blockType, byte[] data)
     {
         //logic for whether a block should be set is in SetBlockIfUnchangedDirectly
-        Vector3 cc = GetChunkByLoc(loc);
-        if (yVal < Chunk.Size && cc.x == chunk.x && cc.z == chunk.z)
+        Vector3 locChunk = GetChunkByLoc(loc);
+        if (yVal < Chunk.Size && locChunk.x == chunk.x && locChunk.z == chunk.z)
         {
             SetBlockIfUnchangedDirectly(chunk, loc, blockType, data);
         }
         else
         {
-            Vector3 tmpChunk = GetChunkByLoc(loc);
-            SetBlockIfUnchanged(tmpChunk, loc, blockType);
+            SetBlockIfUnchanged(locChunk, loc, blockType);
         }
     }
 
@@ -630,7 +627,7 @@ public class BlockCache
         {
             foreach (Change change in changes[chunkLoc])
             {
-                if (change.Loc == new Vector3(loc.x, loc.y, loc.z))
+                if (change.Loc == loc)
                 {
                     return true;
                 }
