@@ -19,13 +19,13 @@ public class WeaponsManager : MonoBehaviour {
 	void Update () {
 	}
 	
-	public void SelectWeapon(Weapon index) {
+	public void SelectWeapon(Weapon weapon) {
 		// Picking the tool that is already selected unequips it, so the same key toggles a tool on
 		// and off.
-		if (SelectedWeapon == index) {
-			index = Weapon.None;
+		if (SelectedWeapon == weapon) {
+			weapon = Weapon.None;
 		}
-		SelectedWeapon = index;
+		SelectedWeapon = weapon;
 		for( int i = 0; i < WeaponsObject.childCount; ++i ) {
 			// Every child except "Arm" is hidden first, so at most one tool model is shown after
 			// the switch.
@@ -33,7 +33,7 @@ public class WeaponsManager : MonoBehaviour {
 				WeaponsObject.GetChild(i).gameObject.SetActiveRecursively(false);
 			}
 		}
-		ActivateWeapon(index);
+		ActivateWeapon(weapon);
 	}
 	
 	private void ActivateWeapon(Weapon weapon) {
